@@ -1,4 +1,3 @@
-using ChamonixWPF.Windows;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -222,7 +222,7 @@ namespace ChamonixWPF.Class
 
                 axisStatus.SetAxisStatus(SendAndReceiveCheck("STR" + axisStatus.AxisNo));
                 //STR0
-                if (this.ObviTia.CommunicationType == global::ObviTia.CommunicationType.RS232C)
+                if (this.ObviTia.CommunicationType == global::ObviTia.CommunicationType.SerialPort)
                 {
                     if (this.SendOptionalCommandFlag)
                     {

@@ -4,11 +4,11 @@ using Microsoft.Office.Interop.Excel;
 
 namespace ChamonixWPF.Class
 {
-    public class RALNEZOParameterExcel
+    public partial class RALNEZOParameterExcel
     {
         public static void WriteToExcel_ARIES(List<RALNEZOParameter> parameters, string saveFileName)
         {
-            string excelFormatPath = Class._directory.SettingFolder + @"\ARIES_Format.xls";
+            string excelFormatPath = new ChamonixDirectory().SettingFolder + @"\ARIES_Format.xls";
 
             if (!System.IO.File.Exists(excelFormatPath))
                 return;

@@ -6,7 +6,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ChamonixWPF.Class
 {
-    public class RALNEZOParameterExcel
+    public partial class RALNEZOParameterExcel
     {
         public static List<RALNEZOParameter> ReadFromExcel_ARIES(string fileName)
         {
