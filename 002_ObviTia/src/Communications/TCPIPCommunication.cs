@@ -44,6 +44,11 @@ namespace ObviTia.Communications
         private static readonly ManualResetEvent _receiveDone = new ManualResetEvent(false);
 
         /// <summary>
+        /// 受信データ長
+        /// </summary>
+        private static int _receiveCount;
+
+        /// <summary>
         /// IPアドレス
         /// </summary>
         public string IPAddress { get; set; } = string.Empty;
@@ -187,8 +192,8 @@ namespace ObviTia.Communications
                     throw new TimeoutException("Read timed out.");
                 }
 
-                // 戻り値
-                return responseResults;
+                // 戻り値 (受信したバイト数分)
+                return responseResults[.._receiveCount];
             }
             catch
             {
@@ -265,13 +270,13 @@ namespace ObviTia.Communications
                 Socket? socket = (Socket?)result.AsyncState;
 
                 // 受信データ長
-                int receiveCount = 0;
+                _receiveCount = 0;
 
                 // ソケットが有効判定
                 if (socket != null && socket.Connected)
                 {
                     // 終了ハンドリングによって，受信したバイト数が返却される
-                    receiveCount = socket.EndReceive(result);
+                    _receiveCount = socket.EndReceive(result);
                 }
 
                 // 受信完了シグナルセット(Readの処理を抜けさせる)
