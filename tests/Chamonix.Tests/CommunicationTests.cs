@@ -1,0 +1,63 @@
+using ChamonixWPF.Class;
+using ObviTia;
+using Xunit;
+using static Chamonix.Tests.ControllerConnection;
+
+namespace Chamonix.Tests
+{
+    [Collection("Controller")]
+    public class CommunicationTests
+    {
+        [Theory]
+        [InlineData(CommunicationType.TCPIP)]
+        [InlineData(CommunicationType.SerialPort)]
+        public void ObviTia_SendsCommandsAndReadsReplies(CommunicationType type)
+        {
+            ObviTia.ObviTia obviTia = Connect(type);
+            Assert.Equal("C\tIDN\tARIES\t1\t.00\t.0\r\n", obviTia.SendAndReceive("IDN"));
+            Assert.Equal("E\tXYZ1\t1\r\n", obviTia.SendAndReceive("XYZ1"));
+            obviTia.Close();
+        }
+
+        [Fact]
+        public void ObviTia_SendWhenNotOpenThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => new ObviTia.ObviTia(CommunicationType.TCPIP).SendAndReceive("IDN"));
+        }
+
+        [Theory]
+        [InlineData(CommunicationType.TCPIP)]
+        [InlineData(CommunicationType.SerialPort)]
+        public async Task CommunicationLoop_MovesAxisSetsOutputAndLogs(CommunicationType type)
+        {
+            ChamonixDirectory directory = new();
+            directory.CreateSettingFolder();
+            File.Delete(directory.GetCommunicationLogFilePath);
+            ObviTia.ObviTia obviTia = Connect(type);
+            AxisStatus[] axes = { new() { AxisNo = 1 }, new() { AxisNo = 2 } };
+            IOStatus io = new();
+            CancellationTokenSource source = new();
+            CommunicationLoop loop = new(obviTia, new List<bool> { true, false }, axes, io)
+            {
+                IOCommanFlag = true,
+                CancellationToken = source.Token,
+            };
+            Task<bool> task = loop.MainProcessAsync();
+
+            CommunicationLoop.SetOptionalCommand(loop, "APS1/0/1000/1");
+            Assert.Equal("C\tAPS1/0/1000/1\r\n", loop.ReceiveCommand);
+            Assert.True(WaitFor(() => axes[0].BUSY));
+            Assert.True(WaitFor(() => !axes[0].BUSY && axes[0].MotorPulse == 1000));
+
+            CommunicationLoop.SetOptionalCommand(loop, "WOT7/1");
+            Assert.True(WaitFor(() => io.Output7 && io.Input7));
+
+            source.Cancel();
+            Assert.False(await task);
+            obviTia.Close();
+            Assert.True(WaitFor(() => File.Exists(directory.GetCommunicationLogFilePath)
+                && File.ReadAllText(directory.GetCommunicationLogFilePath).Contains("APS1/0/1000/1")
+                && File.ReadAllText(directory.GetCommunicationLogFilePath).Contains("WOT7/1")));
+        }
+    }
+}
