@@ -178,6 +178,14 @@ namespace ChamonixWPF
             }
         }
 
+        private void ProgramButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (_communicationLoop != null)
+            {
+                new ProgrammableGridWindow(_ralneZoParameters, _communicationLoop, _axisNoColorList.NoColors).Show();
+            }
+        }
+
         private void AxisColorButton_Click(object sender, RoutedEventArgs e)
         {
             _axisNoColorList.Show();
