@@ -98,35 +98,35 @@ namespace ChamonixWPF.Class
                 for (int i = 0; i < parameters.Count; i++)
                 {
                     int dataSheetAdd = 0;
-                    if (i <= 4)
+                    if (i < 4)
                     {
                         dataSheetAdd = 0;
                     }
-                    else if (i > 4 && i <= 8)
+                    else if (i >= 4 && i < 8)
                     {
                         dataSheetAdd = 1;
                     }
-                    else if (i > 8 && i <= 12)
+                    else if (i >= 8 && i < 12)
                     {
                         dataSheetAdd = 2;
                     }
-                    else if (i > 12 && i <= 16)
+                    else if (i >= 12 && i < 16)
                     {
                         dataSheetAdd = 3;
                     }
-                    else if (i > 16 && i <= 20)
+                    else if (i >= 16 && i < 20)
                     {
                         dataSheetAdd = 4;
                     }
-                    else if (i > 20 && i <= 24)
+                    else if (i >= 20 && i < 24)
                     {
                         dataSheetAdd = 5;
                     }
-                    else if (i > 24 && i <= 28)
+                    else if (i >= 24 && i < 28)
                     {
                         dataSheetAdd = 6;
                     }
-                    else if (i > 28 && i <= 32)
+                    else if (i >= 28 && i < 32)
                     {
                         dataSheetAdd = 7;
                     }
@@ -154,31 +154,31 @@ namespace ChamonixWPF.Class
                         }
                     }
 
-                    cellA = cells[topRow - 1, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                    cellA = cells[topRow - 1, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                     if (cellA != null)
                     {
                         cellA.FormulaLocal = parameters[i].AxisNo;
                     }
 
-                    cellA = cells[7, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                    cellA = cells[7, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                     if (cellA != null)
                     {
                         cellA.FormulaLocal = parameters[i].AxisName;
                     }
 
-                    cellA = cells[10, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                    cellA = cells[10, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                     if (cellA != null)
                     {
                         cellA.FormulaLocal = parameters[i].AxisNo;
                     }
 
-                    cellA = cells[11, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                    cellA = cells[11, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                     if (cellA != null)
                     {
                         cellA.FormulaLocal = parameters[i].MotorResolution;
                     }
 
-                    cellA = cells[14, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                    cellA = cells[14, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                     if (cellA != null)
                     {
                         cellA.FormulaLocal = parameters[i].EncoderResolution;
@@ -186,7 +186,7 @@ namespace ChamonixWPF.Class
 
                     for (int j = 0; j < parameters[i].SystemParameter.Count; j++)
                     {
-                        cellA = cells[ax_topRow + j, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[ax_topRow + j, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SystemParameter[j].Value;
@@ -196,27 +196,27 @@ namespace ChamonixWPF.Class
 
                     for (int j = 0; j < parameters[i].SpeedParameter.Count; j++)
                     {
-                        cellA = cells[topRow + j * 5, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[topRow + j * 5, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SpeedParameter[j].StartSpeed;
                         }
-                        cellA = cells[topRow + j * 5 + 1, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[topRow + j * 5 + 1, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SpeedParameter[j].TopSpeed;
                         }
-                        cellA = cells[topRow + j * 5 + 2, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[topRow + j * 5 + 2, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SpeedParameter[j].ACCTime;
                         }
-                        cellA = cells[topRow + j * 5 + 3, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[topRow + j * 5 + 3, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SpeedParameter[j].DECTime;
                         }
-                        cellA = cells[topRow + j * 5 + 4, 5 + i] as Microsoft.Office.Interop.Excel.Range;
+                        cellA = cells[topRow + j * 5 + 4, 5 + i % 4] as Microsoft.Office.Interop.Excel.Range;
                         if (cellA != null)
                         {
                             cellA.FormulaLocal = parameters[i].SpeedParameter[j].ACCDECType;
