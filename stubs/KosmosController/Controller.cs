@@ -1,6 +1,6 @@
 // ARIES / CRUX-D コントローラーのスタンドイン (stand-in)。
 // 実機のないマシンで ObviTia と CommunicationLoop を動かすため、KOSMOS コマンドに答える。
-// 軸ごとのパルス位置と BUSY (移動中)、ORG、8 点の出力 (入力は同じ番号の出力に結線)、非常停止を保持する。
+// 軸ごとのパルス位置と BUSY (移動中)、ORG、8 点の出力 (入力は同じ番号の出力に結線) を保持する。非常停止は常にオフ。
 // TCP/IP は 127.0.0.1 で 1 クライアントずつ、RS-232C は擬似端末 (/dev/pts/N) で待ち受ける。
 using System.Diagnostics;
 using System.Net;
@@ -79,7 +79,7 @@ namespace KosmosController
                 case "STR" when args.Length == 1 && args[0] > 0:
                     // BUSY, 非常停止, ORG (原点復帰の後 2), リミット
                     Axis axis = GetAxis(args[0]);
-                    bool busy = now < axis.StartMs + axis.DurationMs;
+                    bool busy = IsBusy(axis, now);
                     return "\t" + (busy ? 1 : 0) + "\t0\t" + (!busy && axis.ToOrigin ? 2 : 0) + "\t0\t0\t0";
                 case "RDP" when args.Length == 1 && args[0] > 0:
                 case "RDE" when args.Length == 1 && args[0] > 0:
@@ -96,7 +96,10 @@ namespace KosmosController
                 case "STP" when args.Length == 2 && args[0] >= 0:
                     foreach (Axis stop in args[0] == 0 ? _axes.Values.ToList() : new List<Axis> { GetAxis(args[0]) })
                     {
-                        Move(stop, Position(stop, now), false, now);
+                        if (IsBusy(stop, now))
+                        {
+                            Move(stop, Position(stop, now), false, now);
+                        }
                     }
                     return string.Empty;
                 case "WOT" when args.Length == 2 && args[0] >= 0 && args[0] < 8 && args[1] >= 0 && args[1] <= 1:
@@ -135,12 +138,17 @@ namespace KosmosController
             return axis;
         }
 
+        private static bool IsBusy(Axis axis, long now)
+        {
+            return now < axis.StartMs + axis.DurationMs;
+        }
+
         /// <summary>
         /// 現在のパルス位置 (移動中は経過時間で補間する)
         /// </summary>
         private static long Position(Axis axis, long now)
         {
-            if (now >= axis.StartMs + axis.DurationMs)
+            if (!IsBusy(axis, now))
             {
                 return axis.To;
             }
