@@ -106,6 +106,21 @@ namespace Chamonix.Tests
         }
 
         [Fact]
+        public void UnitsDisplay_KeepsTheUnitAfterAnIfWithoutElseBelowIt()
+        {
+            ProgrammableGridList list = new();
+            list.Insert(1, Unit(3, UnitType.IfStart, "3", "4", "1", "0"));
+            list.Insert(2, Unit(5, UnitType.WOT, "7", "1"));
+            list.Insert(3, Unit(4, UnitType.IfEnd, "3", "4"));
+            UnitsDisplay display = new();
+            display.CalculationPositions(list);
+
+            UnitDisplayPosition end = display.UnitDisplayPositions.Single(x => x.UnitNo == 2);
+            Assert.Equal((8, 1), (end.Row, end.Column));
+            Assert.Contains(display.ArrowDisplayPositions, x => x.UnitType == UnitType.DownArrow && x.Row == 7 && x.Column == 1);
+        }
+
+        [Fact]
         public void ProgrammableGridUnit_GetterOfAnotherUnitTypeThrows()
         {
             ProgrammableGridUnit aps = Unit(3, UnitType.APS, "1", "0", "100", "1");

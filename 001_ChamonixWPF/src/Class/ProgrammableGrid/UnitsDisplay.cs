@@ -50,10 +50,12 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                     preUnit = new ProgrammableGridUnit() { UnitType = UnitType.None };
                 }
 
-                if (preUnit.UnitType == UnitType.IfEnd ||
+                if ((preUnit.UnitType == UnitType.IfEnd ||
                     preUnit.UnitType == UnitType.IfIOEnd ||
                     preUnit.UnitType == UnitType.IfElseEnd ||
-                    preUnit.UnitType == UnitType.IfIOElseEnd)
+                    preUnit.UnitType == UnitType.IfIOElseEnd) &&
+                    (programmableGridList[i].UnitType == UnitType.IfElseStart ||
+                    programmableGridList[i].UnitType == UnitType.IfIOElseStart))
                 {
                     vehicleCnt++;
                 }
