@@ -20,7 +20,7 @@ namespace ChamonixWPF
         private IOStatus _ioStatus = new();
         private EquipmentStatus _equipmentStatus = new();
         private List<RALNEZOParameter> _ralneZoParameters = new();
-        private AxisNoColorList _axisNoColorList = new();
+        private AxisNoColorList _axisNoColorList;
         private CommunicationLoop? _communicationLoop;
         private CancellationTokenSource? _cancellationTokenSource;
         private Task<bool>? _communicationTask;
@@ -28,6 +28,7 @@ namespace ChamonixWPF
         public MainWindow()
         {
             InitializeComponent();
+            _axisNoColorList = new();
             chamonixDirectory.CreateSettingFolder();
             _chamonixParameters = ChamonixParameters.ReadParametersFile(chamonixDirectory.GetPreChamonixParametersFilePath);
             DataContext = _chamonixParameters;
