@@ -183,8 +183,15 @@ namespace KosmosController
                     using TcpClient client = listener.AcceptTcpClient();
                     NetworkStream stream = client.GetStream();
                     // 接続時に ID を送る
-                    stream.Write(Encoding.ASCII.GetBytes(Reply("IDN") + "\r\n"));
-                    Serve(stream);
+                    try
+                    {
+                        stream.Write(Encoding.ASCII.GetBytes(Reply("IDN") + "\r\n"));
+                        Serve(stream);
+                    }
+                    catch (IOException)
+                    {
+                        // クライアントが接続をリセットした
+                    }
                 }
             }) { IsBackground = true }.Start();
             return ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using ChamonixWPF.Class;
 using ObviTia;
 using Xunit;
@@ -23,6 +25,31 @@ namespace Chamonix.Tests
         public void ObviTia_SendWhenNotOpenThrows()
         {
             Assert.ThrowsAny<Exception>(() => new ObviTia.ObviTia(CommunicationType.TCPIP).SendAndReceive("IDN"));
+        }
+
+        [Fact]
+        public void ObviTia_OpenOfARefusedConnectionThrows()
+        {
+            TcpListener listener = new(IPAddress.Loopback, 0);
+            listener.Start();
+            int portNo = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            ObviTia.ObviTia obviTia = new(CommunicationType.TCPIP) { IPAddress = "127.0.0.1", PortNo = portNo };
+            Assert.Throws<SocketException>(obviTia.Open);
+            Assert.False(obviTia.IsOpen);
+        }
+
+        [Fact]
+        public void ObviTia_TwoTCPIPConnectionsAtOnceEachReadTheirOwnReplies()
+        {
+            ObviTia.ObviTia first = Connect(CommunicationType.TCPIP);
+            ObviTia.ObviTia second = Connect(CommunicationType.TCPIP);
+            Task<bool> firstTask = Task.Run(() => Enumerable.Range(0, 200).All(_ => first.SendAndReceive("IDN") == "C\tIDN\tARIES\t1\t.00\t.0\r\n"));
+            Task<bool> secondTask = Task.Run(() => Enumerable.Range(0, 200).All(_ => second.SendAndReceive("WOT1/1") == "C\tWOT1/1\r\n"));
+            Assert.True(firstTask.Result);
+            Assert.True(secondTask.Result);
+            first.Close();
+            second.Close();
         }
 
         [Theory]

@@ -5,7 +5,7 @@ using Xunit;
 namespace Chamonix.Tests
 {
     /// <summary>
-    /// コントローラーのスタンドインに接続するテストは 1 つずつ実行する (TCPIPCommunication のイベントは static)
+    /// コントローラーのスタンドインに接続するテストは 1 つずつ実行する (通信ログのファイルは共通)
     /// </summary>
     [CollectionDefinition("Controller", DisableParallelization = true)]
     public class ControllerCollection

@@ -31,22 +31,27 @@ namespace ObviTia.Communications
         /// <summary>
         /// 接続処理が終了したことを通知する
         /// </summary>
-        private static readonly ManualResetEvent _connectDone = new ManualResetEvent(false);
+        private readonly ManualResetEvent _connectDone = new ManualResetEvent(false);
 
         /// <summary>
         /// 送信処理が終了したことを通知する
         /// </summary>
-        private static readonly ManualResetEvent _sendDone = new ManualResetEvent(false);
+        private readonly ManualResetEvent _sendDone = new ManualResetEvent(false);
 
         /// <summary>
         /// 受信処理が終了したことを通知する
         /// </summary>
-        private static readonly ManualResetEvent _receiveDone = new ManualResetEvent(false);
+        private readonly ManualResetEvent _receiveDone = new ManualResetEvent(false);
 
         /// <summary>
         /// 受信データ長
         /// </summary>
-        private static int _receiveCount;
+        private int _receiveCount;
+
+        /// <summary>
+        /// コールバック処理で発生した例外 (Open, Write, Read で投げ直す)
+        /// </summary>
+        private Exception? _callbackException;
 
         /// <summary>
         /// IPアドレス
@@ -88,6 +93,7 @@ namespace ObviTia.Communications
 
                 // 接続イベント初期化
                 _connectDone.Reset();
+                this._callbackException = null;
 
                 // 送信イベント初期化
                 _sendDone.Reset();
@@ -108,6 +114,12 @@ namespace ObviTia.Communications
                 if (!_connectDone.WaitOne(this.timeoutmSec))
                 {
                     throw new TimeoutException("Connection timed out.");
+                }
+
+                // 接続に失敗した場合は例外
+                if (this._callbackException != null)
+                {
+                    throw this._callbackException;
                 }
             }
             catch
@@ -151,6 +163,7 @@ namespace ObviTia.Communications
             {
                 // 送信イベント初期化
                 _sendDone.Reset();
+                this._callbackException = null;
 
                 // データの送信
                 this._socket?.BeginSend(byteData, 0, byteData.Length, SocketFlags.None, new AsyncCallback(SendCallback), this._socket);
@@ -159,6 +172,12 @@ namespace ObviTia.Communications
                 if (!_sendDone.WaitOne(this.timeoutmSec))
                 {
                     throw new TimeoutException("Write timed out.");
+                }
+
+                // 送信に失敗した場合は例外
+                if (this._callbackException != null)
+                {
+                    throw this._callbackException;
                 }
             }
             catch
@@ -182,6 +201,7 @@ namespace ObviTia.Communications
 
                 // 受信イベント初期化
                 _receiveDone.Reset();
+                this._callbackException = null;
 
                 // リモートサーバーからのデータ受信
                 this._socket?.BeginReceive(responseResults, 0, responseBufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), this._socket);
@@ -190,6 +210,12 @@ namespace ObviTia.Communications
                 if (!_receiveDone.WaitOne(this.timeoutmSec))
                 {
                     throw new TimeoutException("Read timed out.");
+                }
+
+                // 受信に失敗した場合は例外
+                if (this._callbackException != null)
+                {
+                    throw this._callbackException;
                 }
 
                 // 戻り値 (受信したバイト数分)
@@ -207,27 +233,28 @@ namespace ObviTia.Communications
         /// Connect用コールバック処理
         /// </summary>
         /// <param name="result">非同期オブジェクト</param>
-        private static void ConnectCallback(IAsyncResult result)
+        private void ConnectCallback(IAsyncResult result)
         {
             try
             {
                 Socket? socket = (Socket?)result.AsyncState;
 
                 // ソケットが有効判定
-                if (socket != null && socket.Connected)
+                if (socket != null)
                 {
-                    // 接続
-                    socket?.EndConnect(result);
+                    // 接続 (失敗した場合は例外)
+                    socket.EndConnect(result);
                 }
 
                 // 接続シグナルセット( Openの処理を抜けさせる)
                 _connectDone.Set();
             }
-            catch
+            catch (Exception ex)
             {
+                // 例外はOpenで投げ直す (スレッドプールで投げるとプロセスが終了する)
+                this._callbackException = ex;
                 // 接続シグナルセット( Openの処理を抜けさせる)
                 _connectDone.Set();
-                throw;
             }
         }
 
@@ -235,7 +262,7 @@ namespace ObviTia.Communications
         /// Send用コールバック処理
         /// </summary>
         /// <param name="result">非同期オブジェクト</param>
-        private static void SendCallback(IAsyncResult result)
+        private void SendCallback(IAsyncResult result)
         {
             try
             {
@@ -251,11 +278,12 @@ namespace ObviTia.Communications
                 // 送信完了シグナルセット(Writeの処理を抜けさせる)
                 _sendDone.Set();
             }
-            catch
+            catch (Exception ex)
             {
+                // 例外はWriteで投げ直す (スレッドプールで投げるとプロセスが終了する)
+                this._callbackException = ex;
                 // 送信完了シグナルセット(Writeの処理を抜けさせる)
                 _sendDone.Set();
-                throw;
             }
         }
 
@@ -263,7 +291,7 @@ namespace ObviTia.Communications
         /// Receive用コールバック処理
         /// </summary>
         /// <param name="result">非同期オブジェクト</param>
-        private static void ReceiveCallback(IAsyncResult result)
+        private void ReceiveCallback(IAsyncResult result)
         {
             try
             {
@@ -282,11 +310,12 @@ namespace ObviTia.Communications
                 // 受信完了シグナルセット(Readの処理を抜けさせる)
                 _receiveDone.Set();
             }
-            catch
+            catch (Exception ex)
             {
+                // 例外はReadで投げ直す (スレッドプールで投げるとプロセスが終了する)
+                this._callbackException = ex;
                 // 受信完了シグナルセット(Readの処理を抜けさせる)
                 _receiveDone.Set();
-                throw;
             }
         }
     }
