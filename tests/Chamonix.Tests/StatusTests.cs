@@ -54,6 +54,27 @@ namespace Chamonix.Tests
         }
 
         [Fact]
+        public void AxisStatus_CopyKeepsEmergencyAndTheFormattedPositions()
+        {
+            AxisStatus status = new()
+            {
+                MotorPulse = 1000,
+                EncoderPulse = 998,
+                EMERGENCY = true,
+                MotorResolution = 0.5,
+                MotorPulseDecimalPlaces = 1,
+                MotorPulseOffset = 10,
+                EncoderResolution = 0.25,
+                EncoderPulseDecimalPlaces = 2,
+                EncoderPulseOffset = -1,
+            };
+            AxisStatus copy = new(status);
+            Assert.True(copy.EMERGENCY);
+            Assert.Equal("510.0", copy.MotorPulseWithResolutionFormatted);
+            Assert.Equal("248.50", copy.EncoderPulseWithResolutionFormatted);
+        }
+
+        [Fact]
         public void IOStatus_ReadsInputsFromRINAndOutputsFromROT()
         {
             IOStatus status = new();

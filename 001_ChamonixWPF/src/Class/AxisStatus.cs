@@ -298,6 +298,13 @@ namespace ChamonixWPF.Class
            this.ORG = status.ORG;
            this.CWLimit = status.CWLimit;
            this.CCWLimit = status.CCWLimit;
+           this.EMERGENCY = status.EMERGENCY;
+           this.MotorResolution = status.MotorResolution;
+           this.MotorPulseDecimalPlaces = status.MotorPulseDecimalPlaces;
+           this.MotorPulseOffset = status.MotorPulseOffset;
+           this.EncoderResolution = status.EncoderResolution;
+           this.EncoderPulseDecimalPlaces = status.EncoderPulseDecimalPlaces;
+           this.EncoderPulseOffset = status.EncoderPulseOffset;
         }
 
         private static bool ConvertBoolStatus(string status)
