@@ -70,6 +70,7 @@ namespace Chamonix.Tests
                 CancellationToken = source.Token,
             };
             Task<bool> task = loop.MainProcessAsync();
+            Assert.True(WaitFor(() => loop.IsRunning));
 
             CommunicationLoop.SetOptionalCommand(loop, "APS1/0/1000/1");
             Assert.Equal("C\tAPS1/0/1000/1\r\n", loop.ReceiveCommand);
@@ -81,10 +82,29 @@ namespace Chamonix.Tests
 
             source.Cancel();
             Assert.False(await task);
+            // 通信処理が止まった後のコマンドは待たずに戻る
+            Assert.True(Task.Run(() => CommunicationLoop.SetOptionalCommand(loop, "IDN")).Wait(5000));
+            Assert.Equal(string.Empty, loop.ReceiveCommand);
             obviTia.Close();
             Assert.True(WaitFor(() => File.Exists(directory.GetCommunicationLogFilePath)
                 && File.ReadAllText(directory.GetCommunicationLogFilePath).Contains("APS1/0/1000/1")
                 && File.ReadAllText(directory.GetCommunicationLogFilePath).Contains("WOT7/1")));
+        }
+
+        [Fact]
+        public void CommunicationLogger_WritesOnAfterTheFileCouldNotBeWritten()
+        {
+            string fileName = Path.GetTempFileName();
+            CommunicationLogger logger = new(fileName);
+            using (new FileStream(fileName, FileMode.Open, FileAccess.Write, FileShare.None))
+            {
+                logger.Log("while locked");
+                Thread.Sleep(200);
+            }
+            logger.Log("after unlocked");
+            Assert.True(WaitFor(() => File.ReadAllText(fileName).Contains("after unlocked")));
+            logger.Stop();
+            File.Delete(fileName);
         }
     }
 }

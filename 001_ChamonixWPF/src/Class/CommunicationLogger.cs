@@ -37,7 +37,14 @@ namespace ChamonixWPF.Class
                 {
                     if (!string.IsNullOrEmpty(logMessage))
                     {
-                        File.AppendAllText(_filePath, logMessage + Environment.NewLine);
+                        try
+                        {
+                            File.AppendAllText(_filePath, logMessage + Environment.NewLine);
+                        }
+                        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                        {
+                            // 書き込めないログは捨てる (このスレッドで例外を投げるとアプリケーションが終了する)
+                        }
                     }
                 }
             }

@@ -173,6 +173,7 @@ namespace ChamonixWPF.Class
                 }
                 IsRunning = false;
                 _communicationLogger.Stop();
+                _communicationLogger = null;
                 //キャンセル終了
                 return false;
             }
@@ -180,6 +181,7 @@ namespace ChamonixWPF.Class
             {
                 IsRunning = false;
                 _communicationLogger?.Stop();
+                _communicationLogger = null;
                 return true;
             }
         }
@@ -193,7 +195,7 @@ namespace ChamonixWPF.Class
         {
             string[] feedBackResult = this.ObviTia.SendAndReceive(command).Replace("\r\n", "").Split("\t");
 
-            if (feedBackResult[1] != command)
+            if (feedBackResult.Length > 1 && feedBackResult[1] != command)
             {
                 this.ObviTia.DummyRead();
                 return SendAndReceiveCheck(command);
@@ -422,6 +424,11 @@ namespace ChamonixWPF.Class
                         }
                         else if (!communicationLoop.ObviTia.IsOpen)
                         {
+                            break;
+                        }
+                        else if (!communicationLoop.IsRunning)
+                        {
+                            // 通信処理が止まっている場合は送信されない
                             break;
                         }
                     }
