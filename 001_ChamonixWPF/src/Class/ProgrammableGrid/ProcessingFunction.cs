@@ -197,6 +197,11 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 					case UnitType.IfEnd:    //IF文の終わり
 						StackIfToEnd.RemoveAt(StackIfToEnd.Count - 1);
 						StackForIfChk.RemoveAt(StackForIfChk.Count - 1);
+						if (StackIfElseEnd.Count > 0 && programmableGridList[cnt].UnitNo == StackIfElseEnd[StackIfElseEnd.Count - 1])	// ELSEがないIF文の終わり
+						{
+							StackIfDoValue.RemoveAt(StackIfDoValue.Count - 1);
+							StackIfElseEnd.RemoveAt(StackIfElseEnd.Count - 1);
+						}
 						break;
 					case UnitType.IfElseStart:  //IF-ELSE文の始まり
 						StackIfToEnd.Add(unit.GetEndUnitNo());      //Ifの終わりの処理番の記憶
@@ -234,6 +239,10 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 					case UnitType.IfIOEnd:  //I/OインプットステータスをしてIF文の終わり
 						StackIfToEnd.RemoveAt(StackIfToEnd.Count - 1);
 						StackForIfChk.RemoveAt(StackForIfChk.Count - 1);
+						if (programmableGridList[cnt + 1].UnitType != UnitType.IfIOElseStart)	// ELSEが続かない場合
+						{
+							StackIfInEnd.RemoveAt(StackIfInEnd.Count - 1);
+						}
 						break;
 					case UnitType.IfIOElseStart:  //I/OインプットステータスをしてIF-ELSE文の始まり
 						StackIfToEnd.Add(unit.GetEndUnitNo()); //Ifの終わりの処理番の記憶
@@ -249,7 +258,10 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 					case UnitType.IfIOElseEnd:  //I/OインプットステータスをしてIF-ELSE文の終わり
 						StackIfToEnd.RemoveAt(StackIfToEnd.Count - 1);
 						StackForIfChk.RemoveAt(StackForIfChk.Count - 1);
-						StackIfInEnd.RemoveAt(StackIfInEnd.Count - 1);
+						if (programmableGridList[cnt + 1].UnitType != UnitType.IfIOElseStart)	// ELSEが続かない場合
+						{
+							StackIfInEnd.RemoveAt(StackIfInEnd.Count - 1);
+						}
 						break;
 					case UnitType.TimeWait://時間待ち
 						TimeWait(unit.GetmSec()).Wait();
@@ -301,9 +313,12 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 						break;
 
 					case UnitType.Jump:     //ジャンプ
-						StackForUnitNo.RemoveAt(StackForUnitNo.Count - 1);
-						StackForDoTimes.RemoveAt(StackForDoTimes.Count - 1);
-						StackForNow.RemoveAt(StackForNow.Count - 1);
+						if (StackForUnitNo.Count > 0)	// 繰り返しの中から抜ける場合
+						{
+							StackForUnitNo.RemoveAt(StackForUnitNo.Count - 1);
+							StackForDoTimes.RemoveAt(StackForDoTimes.Count - 1);
+							StackForNow.RemoveAt(StackForNow.Count - 1);
+						}
 
 						for (int i = 0; i < len; i++)
 						{
@@ -374,7 +389,8 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
 						if (unit.GetCompletedWait() == 1)
 						{
-							BUSYWait(unit.GetAxisNo(), ct);
+							if (!BUSYWait(unit.GetAxisNo(), ct))
+								return false;
 						}
 
 						break;
@@ -396,7 +412,8 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
 						if (unit.GetCompletedWait() == 1)
 						{
-							BUSYWait(unit.GetAxisNo(), ct);
+							if (!BUSYWait(unit.GetAxisNo(), ct))
+								return false;
 						}
 
 						break;
@@ -598,7 +615,10 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 						}
 						break;
 					case "E":   //エラーメッセージ
-						break;
+						ErrorList.Add(ProcessingUnitNo.ToString() + ":" + _communicationLoop.ReceiveCommand);
+						CancelStopProc();
+						IsRunning = false;
+						return false;
 					case "W":   //警告メッセージ
 						break;
 					default:
