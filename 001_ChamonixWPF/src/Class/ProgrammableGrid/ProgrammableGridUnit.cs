@@ -73,7 +73,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
                 case UnitType.IfIOElseStart:
                 case UnitType.IfIOElseEnd:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -100,7 +100,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
                 case UnitType.IfIOElseStart:
                 case UnitType.IfIOElseEnd:
-                    if (Parameters.Count < 1)
+                    if (Parameters.Count <= 1)
                     {
                         throw new Exception();
                     }
@@ -115,7 +115,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             {
                 case UnitType.ForStart:
                 case UnitType.ForEnd:
-                    if (Parameters.Count < 2)
+                    if (Parameters.Count <= 2)
                     {
                         throw new Exception();
                     }
@@ -135,7 +135,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.IfEnd:
                 case UnitType.IfElseStart:
                 case UnitType.IfElseEnd:
-                    if (Parameters.Count < 2)
+                    if (Parameters.Count <= 2)
                     {
                         throw new Exception();
                     }
@@ -152,7 +152,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.IfEnd:
                 case UnitType.IfElseStart:
                 case UnitType.IfElseEnd:
-                    if (Parameters.Count < 3)
+                    if (Parameters.Count <= 3)
                     {
                         throw new Exception();
                     }
@@ -173,7 +173,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.IfIOEnd:
                 case UnitType.IfIOElseStart:
                 case UnitType.IfIOElseEnd:
-                    if (Parameters.Count < 2)
+                    if (Parameters.Count <= 2)
                     {
                         throw new Exception();
                     }
@@ -190,7 +190,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.IfIOEnd:
                 case UnitType.IfIOElseStart:
                 case UnitType.IfIOElseEnd:
-                    if (Parameters.Count < 3)
+                    if (Parameters.Count <= 3)
                     {
                         throw new Exception();
                     }
@@ -207,7 +207,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.TimeWait:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -221,7 +221,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.IOWait:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -235,7 +235,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.IOWait:
-                    if (Parameters.Count < 1)
+                    if (Parameters.Count <= 1)
                     {
                         throw new Exception();
                     }
@@ -250,7 +250,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.Jump:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -264,7 +264,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.CondWait:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -279,7 +279,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.CondWait:
-                    if (Parameters.Count < 1)
+                    if (Parameters.Count <= 1)
                     {
                         throw new Exception();
                     }
@@ -302,7 +302,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.STP:
                 case UnitType.ORG:
                 case UnitType.BUSYWait:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -319,7 +319,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.APS:
                 case UnitType.RPS:
                 case UnitType.ORG:
-                    if (Parameters.Count < 1)
+                    if (Parameters.Count <= 1)
                     {
                         throw new Exception();
                     }
@@ -334,7 +334,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             {
                 case UnitType.APS:
                 case UnitType.RPS:
-                    if (Parameters.Count < 2)
+                    if (Parameters.Count <= 2)
                     {
                         throw new Exception();
                     }
@@ -350,7 +350,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                 case UnitType.APS:
                 case UnitType.RPS:
                 case UnitType.ORG:
-                    if (Parameters.Count < 3)
+                    if (Parameters.Count <= 3)
                     {
                         throw new Exception();
                     }
@@ -367,7 +367,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.WOT:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -381,7 +381,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.WOT:
-                    if (Parameters.Count < 1)
+                    if (Parameters.Count <= 1)
                     {
                         throw new Exception();
                     }
@@ -395,7 +395,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.TFR:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
@@ -411,7 +411,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             switch (UnitType)
             {
                 case UnitType.AnyCommand:
-                    if (Parameters.Count < 0)
+                    if (Parameters.Count <= 0)
                     {
                         throw new Exception();
                     }
