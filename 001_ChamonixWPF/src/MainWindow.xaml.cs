@@ -203,7 +203,16 @@ namespace ChamonixWPF
             {
                 return;
             }
-            List<RALNEZOParameter> list = RALNEZOParameterExcel.ReadFromExcel_ARIES(openFileDialog.FileName);
+            List<RALNEZOParameter> list;
+            try
+            {
+                list = RALNEZOParameterExcel.ReadFromExcel_ARIES(openFileDialog.FileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
             if (list.Count > 0)
             {
                 _ralneZoParameters.Clear();
@@ -220,7 +229,14 @@ namespace ChamonixWPF
             SaveFileDialog saveFileDialog = new() { Filter = "Excel (*.xls)|*.xls" };
             if (saveFileDialog.ShowDialog() == true)
             {
-                RALNEZOParameterExcel.WriteToExcel_ARIES(_ralneZoParameters, saveFileDialog.FileName);
+                try
+                {
+                    RALNEZOParameterExcel.WriteToExcel_ARIES(_ralneZoParameters, saveFileDialog.FileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 

@@ -229,7 +229,7 @@ namespace ChamonixWPF.Class
 
             catch
             {
-
+                throw;
             }
             finally
             {

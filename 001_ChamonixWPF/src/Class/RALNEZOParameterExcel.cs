@@ -142,8 +142,7 @@ namespace ChamonixWPF.Class
             }
             catch
             {
-                list = new List<RALNEZOParameter>();
-                return list;
+                throw;
             }
             finally
             {
