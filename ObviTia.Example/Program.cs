@@ -1,6 +1,6 @@
 // ObviTia の例: コントローラーへ接続し、コマンドを送って応答を表示する。
-//   dotnet run --project 002_ObviTia/example -- tcp 127.0.0.1 12321 IDN STR1
-//   dotnet run --project 002_ObviTia/example -- serial /dev/pts/3 115200 IDN STR1
+//   dotnet run --project ObviTia.Example -- tcp 127.0.0.1 12321 IDN STR1
+//   dotnet run --project ObviTia.Example -- serial /dev/pts/3 115200 IDN STR1
 using ObviTia;
 
 if (args.Length < 3)
