@@ -152,7 +152,7 @@ namespace ChamonixWPF
             {
                 return;
             }
-            CommunicationLoop.CancellCheak(_cancellationTokenSource, _communicationTask);
+            CommunicationLoop.CancelCheck(_cancellationTokenSource, _communicationTask);
             _communicationLoop.ObviTia?.Close();
             _communicationLoop = null;
         }

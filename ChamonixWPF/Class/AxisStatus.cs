@@ -436,16 +436,16 @@ namespace ChamonixWPF.Class
                         {
                             if (strings[1].Contains("RDP"))
                             {
-                                if (double.TryParse(strings[2], out var isRDP))
+                                if (double.TryParse(strings[2], out var motorPulse))
                                 {
-                                    MotorPulse = isRDP;
+                                    MotorPulse = motorPulse;
                                 }
                             }
                             else
                             {
-                                if (strings[1].Contains("RDE") && double.TryParse(strings[2], out var isRDE))
+                                if (strings[1].Contains("RDE") && double.TryParse(strings[2], out var encoderPulse))
                                 {
-                                    EncoderPulse = isRDE;
+                                    EncoderPulse = encoderPulse;
                                 }
                             }
                         }

@@ -364,7 +364,7 @@ namespace ChamonixWPF.Class
         /// </summary>
         /// <param name="cancellationTokenSource">タスクのキャンセル用</param>
         /// <param name="task">MainProcessのタスク</param>
-        public static void CancellCheak(CancellationTokenSource cancellationTokenSource, Task<bool> task)
+        public static void CancelCheck(CancellationTokenSource cancellationTokenSource, Task<bool> task)
         {
             try
             {

@@ -29,7 +29,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 		/// <summary>
 		/// 「条件待ち」「I/O待ち」処理の待ち時間
 		/// </summary>
-		public int WaitRoopTime { get; set; } = 100;
+		public int WaitLoopTime { get; set; } = 100;
 
 		/// <summary>
 		/// 内部の通信ループ
@@ -291,7 +291,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 							}
 							else
 							{
-								System.Threading.Thread.Sleep(WaitRoopTime);      //CPU使用率を下げるために、ちょっと待ち
+								System.Threading.Thread.Sleep(WaitLoopTime);      //CPU使用率を下げるために、ちょっと待ち
 							}
 						}
 						break;
@@ -353,7 +353,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 							}
 							else
 							{
-								System.Threading.Thread.Sleep(WaitRoopTime);      //CPU使用率を下げるために、ちょっと待ち
+								System.Threading.Thread.Sleep(WaitLoopTime);      //CPU使用率を下げるために、ちょっと待ち
 							}
 						}
 						break;
@@ -373,8 +373,8 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 						}
 						break;
 					case UnitType.APS: //絶対位置決め指令
-						string aptStr = "APS" + unit.GetAxisNo().ToString() + "/" + unit.GetSpeedTableNo().ToString()  + "/" + GetMoterPulseWithResolution(unit, _ralneZoParameters) + "/1";
-						CommunicationLoop.SetOptionalCommand(_communicationLoop, aptStr);
+						string apsStr = "APS" + unit.GetAxisNo().ToString() + "/" + unit.GetSpeedTableNo().ToString()  + "/" + GetMotorPulseWithResolution(unit, _ralneZoParameters) + "/1";
+						CommunicationLoop.SetOptionalCommand(_communicationLoop, apsStr);
 
 						erBuf = _communicationLoop.ReceiveCommand;
 
@@ -395,9 +395,9 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
 						break;
 					case UnitType.RPS: //相対位置決め指令
-						string rptstr = "RPS" + unit.GetAxisNo().ToString() + "/" + unit.GetSpeedTableNo().ToString()  + "/" + GetMoterPulseWithResolution(unit, _ralneZoParameters) + "/1";
+						string rpsStr = "RPS" + unit.GetAxisNo().ToString() + "/" + unit.GetSpeedTableNo().ToString()  + "/" + GetMotorPulseWithResolution(unit, _ralneZoParameters) + "/1";
 
-						CommunicationLoop.SetOptionalCommand(_communicationLoop, rptstr);
+						CommunicationLoop.SetOptionalCommand(_communicationLoop, rpsStr);
 
 						erBuf = _communicationLoop.ReceiveCommand;
 
@@ -423,9 +423,9 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 						{
 							for (int i = 0; i < _ralneZoParameters.Count; i++)
 							{
-								string orgtStr = "ORG" + _ralneZoParameters[i].AxisNo + "/" + unit.GetSpeedTableNo().ToString() + "/1";
+								string orgStr = "ORG" + _ralneZoParameters[i].AxisNo + "/" + unit.GetSpeedTableNo().ToString() + "/1";
 
-								CommunicationLoop.SetOptionalCommand(_communicationLoop, orgtStr);
+								CommunicationLoop.SetOptionalCommand(_communicationLoop, orgStr);
 
 								erBuf = _communicationLoop.ReceiveCommand;
 
@@ -553,7 +553,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 		/// <param name="unit">指定するユニット</param>
 		/// <param name="parameters"></param>
 		/// <returns></returns>
-		private string GetMoterPulseWithResolution(ProgrammableGridUnit unit, List<RALNEZOParameter> parameters)
+		private string GetMotorPulseWithResolution(ProgrammableGridUnit unit, List<RALNEZOParameter> parameters)
 		{
 			int axisNo = unit.GetAxisNo();   //!< 軸No.
 			double LogicalPos = 1.0d;       //!< 座標位置

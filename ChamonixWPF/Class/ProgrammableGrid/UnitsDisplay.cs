@@ -13,7 +13,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
         public int Row { get; set; }
         public int Column { get; set; }
         public bool IsArrow { get; set; } = false;
-        public int ArrowHrizontalOffsetCount { get; set; } = 0;
+        public int ArrowHorizontalOffsetCount { get; set; } = 0;
     }
 
     /// <summary>
@@ -34,9 +34,9 @@ namespace ChamonixWPF.Class.ProgrammableGrid
             int unitRow = 0;
 
             int rowStep = 2;
-            int cehicleStep = 2;
+            int columnStep = 2;
 
-            int vehicleCnt = 0;
+            int unitColumn = 0;
             ProgrammableGridUnit preUnit = new ProgrammableGridUnit();
             for (int i = 0; i < programmableGridList.Count; i++)
             {
@@ -57,12 +57,12 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                     (programmableGridList[i].UnitType == UnitType.IfElseStart ||
                     programmableGridList[i].UnitType == UnitType.IfIOElseStart))
                 {
-                    vehicleCnt++;
+                    unitColumn++;
                 }
                 UnitDisplayPositions[UnitDisplayPositions.Count - 1].UnitNo = programmableGridList[i].UnitNo;
                 UnitDisplayPositions[UnitDisplayPositions.Count - 1].UnitType = programmableGridList[i].UnitType;
                 UnitDisplayPositions[UnitDisplayPositions.Count - 1].Row = unitRow * rowStep;
-                UnitDisplayPositions[UnitDisplayPositions.Count - 1].Column = firstColumn + vehicleCnt * cehicleStep;
+                UnitDisplayPositions[UnitDisplayPositions.Count - 1].Column = firstColumn + unitColumn * columnStep;
                 UnitDisplayPositions[UnitDisplayPositions.Count - 1].ListNo = i;
                 unitRow++;
             }
@@ -133,7 +133,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
                         for (int j = i; j < UnitDisplayPositions.Count; j++)
                         {
-                            UnitDisplayPositions[j].Column += cehicleStep * maxCount;
+                            UnitDisplayPositions[j].Column += columnStep * maxCount;
                         }
                     }
                 }
@@ -180,10 +180,10 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                             UnitDisplayPositions[targetIdxs[j]].Row = targetRow + rowStep;
                         }
 
-                        int deltaCooolumn = UnitDisplayPositions[targetIdxs[0] + 1].Column - UnitDisplayPositions[targetIdxs[targetIdxs.Count - 1]].Column;
+                        int deltaColumn = UnitDisplayPositions[targetIdxs[0] + 1].Column - UnitDisplayPositions[targetIdxs[targetIdxs.Count - 1]].Column;
                         for (int j = targetIdxs[0] + 1; j < UnitDisplayPositions.Count; j++)
                         {
-                            UnitDisplayPositions[j].Column -= deltaCooolumn;
+                            UnitDisplayPositions[j].Column -= deltaColumn;
                             UnitDisplayPositions[j].Row = targetRow + rowStep * (1 + (j - targetIdxs[0]));
                         }
 
@@ -373,16 +373,16 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 
 
             #region For Loop
-            int w = 10;
-            int h = -10;
+            int maxHorizontalOffsetCount = 10;
+            int horizontalOffsetCount = -10;
 
             for (int i = 0; i < programmableGridList.Count; i++)
             {
                 if (programmableGridList[i].UnitType == UnitType.ForStart)
                 {
-                    if (h > w)
+                    if (horizontalOffsetCount > maxHorizontalOffsetCount)
                     {
-                        h = w;
+                        horizontalOffsetCount = maxHorizontalOffsetCount;
                     }
                     int endPos = programmableGridList[i].GetEndUnitNo();
                     int endIdx = programmableGridList.GetListNo(endPos);
@@ -397,14 +397,14 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].Column = pipeColumn;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].UnitType = UnitType.LshapeLightArrow;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].IsArrow = true;
-                    ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHrizontalOffsetCount = h;
+                    ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHorizontalOffsetCount = horizontalOffsetCount;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ListNo = -1;
 
                     ArrowDisplayPositions.Add(new UnitDisplayPosition());
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].Row = endRow;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].Column = pipeColumn;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].UnitType = UnitType.LShapeUpArrow;
-                    ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHrizontalOffsetCount = h;
+                    ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHorizontalOffsetCount = horizontalOffsetCount;
                     ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ListNo = -1;
 
                     for (int s = startRow + 1; s <= endRow - 1; s++)
@@ -413,15 +413,15 @@ namespace ChamonixWPF.Class.ProgrammableGrid
                         ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].Row = s;
                         ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].Column = pipeColumn;
                         ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].UnitType = UnitType.UpArrow;
-                        ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHrizontalOffsetCount = h;
+                        ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ArrowHorizontalOffsetCount = horizontalOffsetCount;
                         ArrowDisplayPositions[ArrowDisplayPositions.Count - 1].ListNo = -1;
                     }
-                    h++;
+                    horizontalOffsetCount++;
                 }
 
                 if (programmableGridList[i].UnitType == UnitType.End)
                 {
-                    h--;
+                    horizontalOffsetCount--;
                 }
             }
             #endregion
