@@ -16,17 +16,14 @@ namespace ObviTia
         {
             try
             {
-                // 戻り値
-                var result = new List<byte>();
-
                 // ヘッダー部追加
                 var list = messageHeader.ToList();
 
                 // 本文追加
-                list.AddRange(message.ToList());
+                list.AddRange(message);
 
                 // 区切り文字
-                list.AddRange(messageDelimiter.ToList());
+                list.AddRange(messageDelimiter);
 
                 return list.ToArray();
             }

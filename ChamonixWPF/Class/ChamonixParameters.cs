@@ -485,7 +485,7 @@ namespace ChamonixWPF.Class
                         var isGenericList = (value.GetType().IsGenericType && typeof(List<>).IsAssignableFrom(value.GetType().GetGenericTypeDefinition()));
                         if (isGenericList)
                         {
-                            writerData.Append(propInfo.Name.ToString() + ",");
+                            writerData.Append(propInfo.Name + ",");
 
                             var list = new List<string>();
                             foreach (var item in (System.Collections.IList)value)
@@ -499,8 +499,8 @@ namespace ChamonixWPF.Class
                         }
                         else
                         {
-                            writerData.Append(propInfo.Name.ToString() + ",");
-                            writerData.Append((propInfo.GetValue(parameter))?.ToString() + "\r\n");
+                            writerData.Append(propInfo.Name + ",");
+                            writerData.Append(value.ToString() + "\r\n");
                         }
                     }
 

@@ -90,8 +90,6 @@ namespace ChamonixWPF.Class
                     worksheet.Copy(Type.Missing, worksheet);
                 }
 
-                var sheetCount = worksheets.Count;
-
                 int topRow = 72;
                 int ax_topRow = 19;
 

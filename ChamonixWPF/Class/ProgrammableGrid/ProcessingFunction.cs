@@ -170,8 +170,7 @@ namespace ChamonixWPF.Class.ProgrammableGrid
 						}
 						break;
 					case UnitType.IfStart: //IF文の初め
-						int If = unit.GetValue1();
-						StackIfDoValue.Add(If);
+						StackIfDoValue.Add(unit.GetValue1());
 						StackIfToEnd.Add(unit.GetEndUnitNo());      //Ifの終わりの処理番の記憶
 
 						int EndUnitList = programmableGridList.GetListNo(unit.GetEndUnitNo());

@@ -1,12 +1,9 @@
-using ChamonixWPF.Class.ProgrammableGrid;
 using Microsoft.Win32;
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace ChamonixWPF.Class.ProgrammableGrid
 {
