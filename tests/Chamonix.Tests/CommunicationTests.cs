@@ -74,7 +74,7 @@ namespace Chamonix.Tests
 
             CommunicationLoop.SetOptionalCommand(loop, "APS1/0/1000/1");
             Assert.Equal("C\tAPS1/0/1000/1\r\n", loop.ReceiveCommand);
-            Assert.True(WaitFor(() => axes[0].BUSY));
+            // 移動中の BUSY は待たない (負荷の高いマシンでは次の STR が移動の終わりより遅れる。STR の BUSY は StatusTests で確認)
             Assert.True(WaitFor(() => !axes[0].BUSY && axes[0].MotorPulse == 1000));
 
             CommunicationLoop.SetOptionalCommand(loop, "WOT7/1");
